@@ -29,12 +29,9 @@ namespace Autodesk.Aec.ApplicationServices
 
         public static ObjectId GetInstance(Database database, bool createIfNotFound)
         {
-            Dictionary<string, ObjectId> records = database.NamedDictionary("AEC_VARS");
-            if (!records.TryGetValue("DrawingSetup", out ObjectId id) && createIfNotFound)
+            if (!database.NamedDictionary("AEC_VARS").TryGetValue("DrawingSetup", out ObjectId id) && createIfNotFound)
             {
-                DrawingSetupVariables variables = new DrawingSetupVariables();
-                database.Add(variables);
-                records.Add("DrawingSetup", id = variables.ObjectId);
+                id = database.AddRecord("AEC_VARS", "DrawingSetup", new DrawingSetupVariables());
             }
             return id;
         }

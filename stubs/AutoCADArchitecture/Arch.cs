@@ -72,24 +72,16 @@ namespace Autodesk.Aec.Arch.DatabaseServices
     // The drawing's zone styles by name.
     public class DictionaryZoneStyle
     {
+        private const string Name = "AEC_ZONE_STYLES";
         private readonly Database database;
-        private readonly Dictionary<string, ObjectId> records;
 
-        public DictionaryZoneStyle(Database database)
-        {
-            this.database = database;
-            records = database.NamedDictionary("AEC_ZONE_STYLES");
-        }
+        public DictionaryZoneStyle(Database database) => this.database = database;
 
-        public bool Has(string name, Transaction transaction) => records.ContainsKey(name);
+        public bool Has(string name, Transaction transaction) => database.NamedDictionary(Name).ContainsKey(name);
 
-        public void AddNewRecord(string name, DBObject style)
-        {
-            database.Add(style);
-            records.Add(name, style.ObjectId);
-        }
+        public void AddNewRecord(string name, DBObject style) => database.AddRecord(Name, name, style);
 
-        public ObjectId GetAt(string name) => records[name];
+        public ObjectId GetAt(string name) => database.NamedDictionary(Name)[name];
     }
 
     public class Wall : Geo

@@ -49,7 +49,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal IEnumerable<DBObject> Objects => objects.Values;
 
-        internal DBObject Find(ObjectId id) => objects.TryGetValue(id.Handle, out DBObject obj) ? obj : null;
+        // The object of that id; null for a null id or an object no longer in its drawing.
+        internal static DBObject Find(ObjectId id) => !id.IsNull && id.Database.objects.TryGetValue(id.Handle, out DBObject obj) ? obj : null;
 
         internal Dictionary<string, ObjectId> NamedDictionary(string name)
         {
@@ -58,6 +59,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 dictionaries.Add(name, records = new Dictionary<string, ObjectId>());
             }
             return records;
+        }
+
+        // Puts the object into the drawing under that name in the named dictionary.
+        internal ObjectId AddRecord(string dictionary, string name, DBObject obj)
+        {
+            Add(obj);
+            NamedDictionary(dictionary).Add(name, obj.ObjectId);
+            return obj.ObjectId;
         }
 
         internal void Add(DBObject obj)
@@ -101,7 +110,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public DBObject GetObject(ObjectId id, OpenMode mode)
         {
-            DBObject obj = id.IsNull ? null : id.Database.Find(id);
+            DBObject obj = Database.Find(id);
             if (obj == null) throw new ArgumentException(id.IsNull ? "eNullObjectId" : "eWasErased");
             if (mode == OpenMode.ForWrite) obj.UpgradeOpen();
             opened.Add(obj);

@@ -128,13 +128,13 @@ namespace Autodesk.Aec.SpaceOffsetRulesManager
 
         private static double UnitsPerMeter(BuiltInUnit unit) => unit == BuiltInUnit.Millimeter ? 1000.0 : 1.0;
 
-        public static Type GetType(ObjectId id) => id.IsNull ? null : id.Database.Find(id)?.GetType();
+        public static Type GetType(ObjectId id) => Database.Find(id)?.GetType();
 
         // The object's footprint lies inside the space's profile.
         public static bool IsObjectFreestandingInSpace(ObjectId idObject, ObjectId idSpace)
         {
-            Profile footprint = (idObject.Database?.Find(idObject) as Geo)?.Footprint;
-            Profile profile = (idSpace.Database?.Find(idSpace) as Space)?.BaseProfile;
+            Profile footprint = (Database.Find(idObject) as Geo)?.Footprint;
+            Profile profile = (Database.Find(idSpace) as Space)?.BaseProfile;
             return footprint != null && profile != null && footprint.Area(0.0) > 0.0 && footprint.Subtract(profile).Area(0.0) == 0.0;
         }
     }
@@ -152,6 +152,8 @@ namespace Autodesk.Aec.SpaceOffsetRulesManager
     // A standard's classification definition in one drawing.
     public class AecSpaceOffsetClassification
     {
+        private const string Definitions = "AEC_CLASSIFICATION_SYSTEM_DEFS";
+
         public ObjectId ClassificationDefinitionID { get; private set; }
 
         public bool Init(Database database, Assembly assembly, CultureInfo culture, string resourceBaseName, string definitionName, string displayName, ref DictionaryRecordAlternateNameTranslator translator, bool isCurrent)
@@ -166,8 +168,7 @@ namespace Autodesk.Aec.SpaceOffsetRulesManager
                 return false;
             }
 
-            Dictionary<string, ObjectId> definitions = database.NamedDictionary("AEC_CLASSIFICATION_SYSTEM_DEFS");
-            if (!definitions.TryGetValue(definitionName, out ObjectId id))
+            if (!database.NamedDictionary(Definitions).TryGetValue(definitionName, out ObjectId id))
             {
                 if (!isCurrent) return false;
                 translator ??= new DictionaryRecordAlternateNameTranslator();
@@ -175,10 +176,10 @@ namespace Autodesk.Aec.SpaceOffsetRulesManager
                 foreach (DictionaryEntry entry in resources) definition.Classifications.Add((string)entry.Key, (string)entry.Value);
                 using (Transaction transaction = database.TransactionManager.StartTransaction())
                 {
+                    id = database.AddRecord(Definitions, definitionName, definition);
                     transaction.AddNewlyCreatedDBObject(definition, true);
                     transaction.Commit();
                 }
-                definitions.Add(definitionName, id = definition.ObjectId);
             }
             ClassificationDefinitionID = id;
             return true;
@@ -187,7 +188,7 @@ namespace Autodesk.Aec.SpaceOffsetRulesManager
         // The classification that the object has under this definition; "" when it has none.
         public string GetClassificationName(ObjectId id)
         {
-            Space space = id.Database?.Find(id) as Space;
+            Space space = Database.Find(id) as Space;
             return space != null && space.Classifications.TryGetValue(ClassificationDefinitionID, out string name) ? name : "";
         }
     }
