@@ -507,8 +507,8 @@ namespace AecSpaceOffsetStandardSIS
                     if ( space.GeometryType == Autodesk.Aec.Arch.DatabaseServices.SpaceGeometryType.Volumetric )
                     {
                         // Compute the minimum allowable value to process
-                        double ninePointZeroMeters = AecSpaceOffsetStandardSIS.convertToCurrentDbUnitType(database, trans, 1.9);
-                        if (space.CeilingHeight < ninePointZeroMeters)
+                        double onePointNineMeters = AecSpaceOffsetStandardSIS.convertToCurrentDbUnitType(database, trans, 1.9);
+                        if (space.CeilingHeight < onePointNineMeters)
                         {
                             result = AecSpaceRuleResult.None;
                         }
@@ -527,7 +527,7 @@ namespace AecSpaceOffsetStandardSIS
             return result;
         }
 
-        // Ensure that the boundary of the Usable and Gross areas are computed to a ninepointzero meters
+        // Ensure that the boundary of the Usable and Gross areas are computed to a height of 1.9 meters
         public override Profile GetBoundary(acDbServ.ObjectId idSpace, Profile profile)
         {
             
@@ -547,9 +547,9 @@ namespace AecSpaceOffsetStandardSIS
                 try
                 {
                     Autodesk.Aec.Arch.DatabaseServices.Space space = trans.GetObject(idSpace, acDbServ.OpenMode.ForRead) as Autodesk.Aec.Arch.DatabaseServices.Space;
-                    double ninePointZeroMeters = AecSpaceOffsetStandardSIS.convertToCurrentDbUnitType(database, trans, 1.9);
+                    double onePointNineMeters = AecSpaceOffsetStandardSIS.convertToCurrentDbUnitType(database, trans, 1.9);
                     Body body = space.GetBody(Autodesk.Aec.Arch.DatabaseServices.SpaceProfileType.Ideal);
-                    Profile sliceProfile = Utility.GetBodySlice(body, ninePointZeroMeters, false);
+                    Profile sliceProfile = Utility.GetBodySlice(body, onePointNineMeters, false);
 
                     if (sliceProfile == null)
                     {
