@@ -390,7 +390,7 @@ namespace AecSpaceOffsetStandardSIS
         }
 
         // Convert a value in the units of the current drawing to a metric value
-        public double setToMetric(acDbServ.Database db, acDbServ.Transaction transaction, double imperialValue)
+        public double convertToMetric(acDbServ.Database db, acDbServ.Transaction transaction, double currentDbUnitValue)
         {
             if (db == null || transaction == null)
             {
@@ -402,7 +402,7 @@ namespace AecSpaceOffsetStandardSIS
             {
                 throw new NullReferenceException();
             }
-            return ConvertUnit(drawingSetup.LinearUnit, Autodesk.Aec.BuiltInUnit.Meter, imperialValue);
+            return ConvertUnit(drawingSetup.LinearUnit, Autodesk.Aec.BuiltInUnit.Meter, currentDbUnitValue);
         }
 
         // Return true if the given style is one of the ones standard to this standard

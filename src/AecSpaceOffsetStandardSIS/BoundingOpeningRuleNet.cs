@@ -47,8 +47,8 @@ namespace AecSpaceOffsetStandardSIS {
                 wall = objectTransaction.GetObject(idObject, OpenMode.ForRead) as Wall;
             }
             double width = 0.0;
-            if (door != null) width = standard.setToMetric(idOpening.Database, openingTransaction, door.Width);
-            else if (opening != null) width = standard.setToMetric(idOpening.Database, openingTransaction, opening.Width);
+            if (door != null) width = standard.convertToMetric(idOpening.Database, openingTransaction, door.Width);
+            else if (opening != null) width = standard.convertToMetric(idOpening.Database, openingTransaction, opening.Width);
             if (width < 1.5 || wall == null) result = new AecSpaceOffsetOpeningInfo(AecSpaceOffsetOpeningType.kNotSupported);
             else if (door != null) /* Door */ result = new AecSpaceOffsetOpeningInfo(AecSpaceOffsetOpeningType.KDoor);
             else if (opening != null) /* Window */ result = new AecSpaceOffsetOpeningInfo(AecSpaceOffsetOpeningType.kWindow);

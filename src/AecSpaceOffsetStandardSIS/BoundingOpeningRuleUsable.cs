@@ -55,8 +55,8 @@ namespace AecSpaceOffsetStandardSIS {
             if (openingTransaction != null) {
                 Opening opening = openingTransaction.GetObject(idOpening, OpenMode.ForRead) as Opening;
                 Door door = openingTransaction.GetObject(idOpening, OpenMode.ForRead) as Door; double width = 0.0;
-                if (door != null) width = standard.setToMetric(idOpening.Database, openingTransaction, door.Width);
-                else if (opening != null) width = standard.setToMetric(idOpening.Database, openingTransaction, opening.Width);
+                if (door != null) width = standard.convertToMetric(idOpening.Database, openingTransaction, door.Width);
+                else if (opening != null) width = standard.convertToMetric(idOpening.Database, openingTransaction, opening.Width);
                 if (width < 1.5 || !bIsWall) result = new AecSpaceOffsetOpeningInfo(AecSpaceOffsetOpeningType.kNotSupported);
                 else if (door != null) result = new AecSpaceOffsetOpeningInfo(AecSpaceOffsetOpeningType.KDoor);
                 else if (opening != null) result = new AecSpaceOffsetOpeningInfo(AecSpaceOffsetOpeningType.kWindow);
