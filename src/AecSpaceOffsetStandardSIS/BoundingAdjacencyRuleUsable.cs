@@ -31,8 +31,8 @@ namespace AecSpaceOffsetStandardSIS {
         public override Autodesk.Aec.SpaceOffsetRulesManager.AecSpaceOffsetInfo Apply(ObjectId idSpace, ObjectId idObject, ObjectId idAdjSpace) {
             string sSpaceType = "";
             string sAdjSpaceType = "";
-            bool SameFloor, SameSubZone;
-            SameFloor = SameSubZone = false;
+            bool spaceInSISZone, adjSpaceInSISZone;
+            spaceInSISZone = adjSpaceInSISZone = false;
             Autodesk.Aec.SpaceOffsetRulesManager.AecSpaceOffsetInfo result = null;
             if (!idSpace.IsNull) sSpaceType = standard.Classification(idSpace.Database).GetClassificationName(idSpace);
             if (!idAdjSpace.IsNull) sAdjSpaceType = standard.Classification(idSpace.Database).GetClassificationName(idAdjSpace);
@@ -51,7 +51,7 @@ namespace AecSpaceOffsetStandardSIS {
                             // is column or mass
                             result = new AecSpaceOffsetInfo(AecSpaceOffsetType.kSpaceOffsetFromObject, VerticalOffset);
                         }
-                        else if (standard.AreSpacesInSameZone(idSpace, idAdjSpace, true, false, out SameFloor, out SameSubZone)) {
+                        else if (standard.AreSpacesInSameZone(idSpace, idAdjSpace, true, false, out spaceInSISZone, out adjSpaceInSISZone)) {
                             // Spaces are in same zone
                             if (idAdjSpace.IsNull || sAdjSpaceType == "Exterior") {
                                 // outside Space
@@ -78,7 +78,7 @@ namespace AecSpaceOffsetStandardSIS {
                                 // measure offset from object if width > .3m
                                 if (width > 0.3) result = new AecSpaceOffsetInfo(AecSpaceOffsetType.kSpaceOffsetFromObject, VerticalOffset);
                             }
-                            else if (standard.AreSpacesInSameZone(idSpace, idAdjSpace, true, true, out SameFloor, out SameSubZone)) {
+                            else if (standard.AreSpacesInSameZone(idSpace, idAdjSpace, true, true, out spaceInSISZone, out adjSpaceInSISZone)) {
                                 // gross Spaces
                                 if (idAdjSpace.IsNull || sAdjSpaceType == "Exterior") {
                                     // outside Space
@@ -88,7 +88,7 @@ namespace AecSpaceOffsetStandardSIS {
                             }
                             else {
                                 // Space to adjacent Space
-                                if (idAdjSpace.IsNull || sAdjSpaceType == "Exterior" || (SameFloor && SameSubZone)) {
+                                if (idAdjSpace.IsNull || sAdjSpaceType == "Exterior" || (spaceInSISZone && adjSpaceInSISZone)) {
                                     // no adjacent space or outside Space
                                     result = new AecSpaceOffsetInfo(AecSpaceOffsetType.kSpaceOffsetFromObject);
                                 } else if (width > 0.3) result = new AecSpaceOffsetInfo(AecSpaceOffsetType.kSpaceOffsetFromObject, VerticalOffset);
@@ -98,13 +98,13 @@ namespace AecSpaceOffsetStandardSIS {
                 }
                 if (sSpaceType == "Shaft" && sAdjSpaceType != "Shaft") {
                     // Shaft boundary limit only to other then Shaft; 
-                    if (standard.AreSpacesInSameZone(idSpace, idAdjSpace, false, false, out SameFloor, out SameSubZone)) {
+                    if (standard.AreSpacesInSameZone(idSpace, idAdjSpace, false, false, out spaceInSISZone, out adjSpaceInSISZone)) {
                         result = new AecSpaceOffsetInfo(AecSpaceOffsetType.kSpaceOffsetFromObject, VerticalOffset);
                     } else {
                         result = new AecSpaceOffsetInfo(AecSpaceOffsetType.kSpaceOffsetFromLogicalBoundary);
                     }
                 } else if (sSpaceType != "Shaft" && sAdjSpaceType == "Shaft") {
-                    if (standard.AreSpacesInSameZone(idSpace, idAdjSpace, false, false, out SameFloor, out SameSubZone)) {
+                    if (standard.AreSpacesInSameZone(idSpace, idAdjSpace, false, false, out spaceInSISZone, out adjSpaceInSISZone)) {
                         // Shaft to space in zone set to object measure
                         result = new AecSpaceOffsetInfo(AecSpaceOffsetType.kSpaceOffsetFromObject, VerticalOffset);
                     } else {
