@@ -10,7 +10,6 @@ using Autodesk.Aec.Modeler;
 using Autodesk.Aec.Structural.DatabaseServices;
 using Autodesk.Aec.SpaceOffsetRulesManager;
 
-using AcGeom = Autodesk.AutoCAD.Geometry;
 using acDbServ = Autodesk.AutoCAD.DatabaseServices;
 using acGeom = Autodesk.AutoCAD.Geometry;
 
@@ -579,7 +578,7 @@ namespace AecSpaceOffsetStandardSIS
                         throw new Exception();
                     }
 
-                    Profile intersection = profile.IntersectWith(innerProfile, new AcGeom.Tolerance(Autodesk.Aec.Utility.EqualityUtility.AngleTolerance, Autodesk.Aec.Utility.EqualityUtility.DistanceTolerance));
+                    Profile intersection = profile.IntersectWith(innerProfile, new acGeom.Tolerance(Autodesk.Aec.Utility.EqualityUtility.AngleTolerance, Autodesk.Aec.Utility.EqualityUtility.DistanceTolerance));
 
                     if (intersection == null)
                     {
