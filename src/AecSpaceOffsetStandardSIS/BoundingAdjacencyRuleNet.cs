@@ -27,9 +27,7 @@ namespace AecSpaceOffsetStandardSIS {
         /// <param name="idAdjSpace">The ObjectId of the adjacent Space</param>
         /// <returns>AecSpaceOffsetInfo object</returns>
         public override Autodesk.Aec.SpaceOffsetRulesManager.AecSpaceOffsetInfo Apply(ObjectId idSpace, ObjectId idObject, ObjectId idAdjSpace) {
-            AecSpaceOffsetInfo result = null; 
-            result = new AecSpaceOffsetInfo(AecSpaceOffsetType.kSpaceOffsetFromObject); 
-            return result;
+            return new AecSpaceOffsetInfo(AecSpaceOffsetType.kSpaceOffsetFromObject);
         }
     }
 }

@@ -71,8 +71,7 @@ namespace AecSpaceOffsetStandardSIS {
                         // when the space is bounded by a wall
                         Wall wall = trans.GetObject(idObject, OpenMode.ForRead) as Wall;
                         if (wall != null) {
-                            double width = 0.0;
-                            width = width = standard.convertToMetric(db, trans, wall.Width);
+                            double width = standard.convertToMetric(db, trans, wall.Width);
                             // if Wall is freestanding and greater then .3m then set to object
                             if (AecSpaceOffsetStandard.IsObjectFreestandingInSpace(idObject, idSpace)) {
                                 // measure offset from object if width > .3m
