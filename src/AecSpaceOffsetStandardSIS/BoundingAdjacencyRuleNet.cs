@@ -9,12 +9,12 @@ using Autodesk.Aec.Arch.DatabaseServices;
 
 namespace AecSpaceOffsetStandardSIS {
     /// <summary>
-    /// BoundingAdjacencyRuleNet class inheritedfrom AecBoundingAdjacencyRule
+    /// BoundingAdjacencyRuleNet class inherited from AecBoundingAdjacencyRule
     /// with overridden Apply method will be used to calculate the offset between spaces in a view
     /// </summary>
     public class BoundingAdjacencyRuleNet : Autodesk.Aec.SpaceOffsetRulesManager.AecBoundingAdjacencyRule {
         /// <summary>
-        /// Intializes Instance of BoundingAdjacencyRuleNet object. Doeas nothing other then calling base class Constructor
+        /// Initializes Instance of BoundingAdjacencyRuleNet object. Does nothing other than calling base class Constructor
         /// </summary>
         public BoundingAdjacencyRuleNet() {
         }

@@ -14,7 +14,7 @@ namespace AecSpaceOffsetStandardSIS {
     /// </summary>
     public class BoundingAdjacencyRuleUsable : Autodesk.Aec.SpaceOffsetRulesManager.AecBoundingAdjacencyRule {
         /// <summary>
-        /// Intializes Instance of BoundingAdjacencyRuleUsable object with the standard it applies to
+        /// Initializes Instance of BoundingAdjacencyRuleUsable object with the standard it applies to
         /// </summary>
         public BoundingAdjacencyRuleUsable(AecSpaceOffsetStandardSIS standardSIS) {
             standard = standardSIS;
@@ -27,7 +27,7 @@ namespace AecSpaceOffsetStandardSIS {
         /// <param name="idSpace">The ObjectId of the Space</param>
         /// <param name="idObject">The ObjectId of the Bounding Object</param>
         /// <param name="idAdjSpace">The ObjectId of the adjacent Space</param>
-        /// <returns>[AecSpaceOffsetInfo object</returns>
+        /// <returns>AecSpaceOffsetInfo object</returns>
         public override Autodesk.Aec.SpaceOffsetRulesManager.AecSpaceOffsetInfo Apply(ObjectId idSpace, ObjectId idObject, ObjectId idAdjSpace) {
             string sSpaceType = "";
             string sAdjSpaceType = "";

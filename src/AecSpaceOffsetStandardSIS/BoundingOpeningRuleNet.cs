@@ -13,7 +13,7 @@ namespace AecSpaceOffsetStandardSIS {
     /// </summary>
     public class BoundingOpeningRuleNet : Autodesk.Aec.SpaceOffsetRulesManager.AecBoundingOpeningRule {
         /// <summary>
-        /// Intializes Instance of BoundingOpeningRuleNet object.
+        /// Initializes Instance of BoundingOpeningRuleNet object.
         /// </summary>
         /// <param name="standardSIS">AecSpaceOffsetStandardSIS object, defining a standard to which applies a rule</param>
         public BoundingOpeningRuleNet(AecSpaceOffsetStandardSIS standardSIS) {
@@ -30,7 +30,7 @@ namespace AecSpaceOffsetStandardSIS {
         /// <param name="idAdjSpace">ObjectID of adjacent space(s)</param>
         /// <param name="idObject">ObjectID of bounding object</param>
         /// <param name="idOpening">ObjectId of opening</param>
-        /// <returns>AecSpaceOffsetOpneingInfo object</returns>
+        /// <returns>AecSpaceOffsetOpeningInfo object</returns>
         public override Autodesk.Aec.SpaceOffsetRulesManager.AecSpaceOffsetOpeningInfo Apply(ObjectId idSpace, ObjectId idAdjSpace, ObjectId idObject, ObjectId idOpening) {
             bool bIsSameDatabase = idOpening.Database == idObject.Database;
             Autodesk.Aec.SpaceOffsetRulesManager.AecSpaceOffsetOpeningInfo result = null;
